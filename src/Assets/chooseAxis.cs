@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public enum chooseAxis
+{
+    X, Y, Z, revX, revY, revZ
+}

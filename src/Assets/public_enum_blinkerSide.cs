@@ -1,0 +1,7 @@
+public enum blinkerSide
+{
+    left,
+    right,
+    both,
+    none
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public enum steeringDirection
+{
+    left, right, center
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public interface trafficRegulator
+{
+    trafficRegulatorMessages getMessage();
+}
+public enum trafficRegulatorMessages { stop, proceed}
