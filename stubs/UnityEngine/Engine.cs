@@ -68,7 +68,7 @@ namespace UnityEngine
                 if (!m.awoken && !m.destroyed && m.gameObject.activeInHierarchy) { m.awoken = true; call(m, "Awake"); }
             foreach (MonoBehaviour m in behaviours.ToArray())
                 if (m.awoken && !m.started && running(m)) { m.started = true; call(m, "Start"); }
-            if (Time.timeScale > 0)
+            if (Time.deltaTime > 0)
             {
                 foreach (MonoBehaviour m in behaviours.ToArray())
                     if (m.started && running(m)) call(m, "FixedUpdate");
