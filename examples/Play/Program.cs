@@ -68,7 +68,7 @@ public static class Host
     public static void Hit(string name, float speed)
     {
         GameObject body = truck.GetComponent<carScript>().bodyBase;
-        GameObject other = GameObject.Find(name);
+        GameObject other = GameObject.Find(name) ?? throw new ArgumentException("nothing active is named " + name);
         if (other.GetComponent<carScript>()) other = other.GetComponent<carScript>().bodyBase;
         Collision toBody = new Collision { gameObject = other, collider = other.GetComponent<Collider>(), relativeVelocity = new Vector3(speed, 0, 0) };
         Collision toOther = new Collision { gameObject = body, collider = body.GetComponent<Collider>(), relativeVelocity = new Vector3(-speed, 0, 0) };
