@@ -94,11 +94,12 @@ namespace UnityEngine
         internal static void checkTriggers()
         {
             List<SphereCollider> live = Engine.spheres.FindAll(s => s.live);
+            List<SphereCollider> bodies = live.FindAll(s => !s.isTrigger && s.GetComponentInParent<Rigidbody>() != null);
             HashSet<(SphereCollider, SphereCollider)> now = new HashSet<(SphereCollider, SphereCollider)>();
             foreach (SphereCollider trigger in live)
                 if (trigger.isTrigger)
-                    foreach (SphereCollider body in live)
-                        if (!body.isTrigger && body.gameObject != trigger.gameObject && body.GetComponentInParent<Rigidbody>() != null
+                    foreach (SphereCollider body in bodies)
+                        if (body.gameObject != trigger.gameObject
                             && Vector3.Distance(trigger.worldCenter, body.worldCenter) < trigger.radius + body.radius)
                             now.Add((trigger, body));
             foreach ((SphereCollider trigger, SphereCollider body) in now)
