@@ -28,6 +28,23 @@ public class Rules : Game
     }
 
     [Fact]
+    public void A_cargo_offered_when_saved_keeps_its_prize_and_number_of_rivals_after_loading()
+    {
+        Dispatcher.participantsSearchRadius = 1;
+        AtPorchWithCargo();
+        cargo offered = Get<porch>("A-porch").cargoInPorch;
+        float prize = offered.prizeForTon * Part.capacity * offered.density;
+        Host.Tap(KeyCode.F1);
+        Host.Tap(KeyCode.F2);
+        Host.Tap(KeyCode.KeypadPlus);
+        Assert.Equal(new[] { "ZIL-3" }, Dispatcher.rivals.Select(r => r.name));
+        Assert.Equal(prize, Dispatcher.moneyToGive);
+
+        Assert.True(Host.Drive(30, 0));
+        Assert.Equal(3000 + prize, Money, 2);
+    }
+
+    [Fact]
     public void Repair_is_not_offered_at_full_health_nor_without_money()
     {
         Play();

@@ -49,6 +49,8 @@ public class cargo : MonoBehaviour {
 		cargoName = input.cargoName;
 		fragility = input.fragility;
 		density = input.density;
+		prizeForTon = input.prizeForTon;
+		numberOfRivals = input.numberOfRivals;
 		
 		if (input.destination_name != null) {
 			destination = (main.citiesObject.transform.Find(input.destination_name)).GetComponent<city>();
