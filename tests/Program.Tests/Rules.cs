@@ -28,6 +28,17 @@ public class Rules : Game
     }
 
     [Fact]
+    public void Trucks_broken_under_20_on_autopilot_or_AI_show_hazard_lights()
+    {
+        Play();
+        for (int i = 0; i < 14; i++)
+            Host.Hit("ZIL-3", 2);
+        Assert.True(Part.health < 20 && Get<participant>("ZIL-3").health < 20);
+        foreach (GameObject car in new[] { Truck, GameObject.Find("ZIL-3") })
+            Assert.True(WaitFor(() => Light(car, "leftBlinker").activeSelf && Light(car, "rightBlinker").activeSelf, 1));
+    }
+
+    [Fact]
     public void A_cargo_offered_when_saved_keeps_its_prize_and_number_of_rivals_after_loading()
     {
         Dispatcher.participantsSearchRadius = 1;

@@ -18,7 +18,7 @@ public class manualDrive : MonoBehaviour
     public bool cantMove;
 
     // Start is called before the first frame update
-    void Start()
+    void Awake()
     {
         carScript = GetComponent<carScript>();
 
