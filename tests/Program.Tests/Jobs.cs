@@ -282,10 +282,12 @@ public class Jobs : Game
         Assert.False(GameObject.Find("GAME").GetComponent<main>().music);
 
         Host.Start();
-        Play();
-        Host.Wait(0.3f);
-        Assert.Equal(50, GameObject.Find("GAME").GetComponent<main>().playerInnerCamera.farClipPlane);
-        Assert.False(GameObject.Find("GAME").GetComponent<main>().music);
+        main main = GameObject.Find("GAME").GetComponent<main>();
+        Assert.Equal(50, main.playerInnerCamera.farClipPlane);
+        Assert.Equal(50, main.playerOuterCamera.farClipPlane);
+        Assert.False(main.music);
+        Host.Click("UI", "showSettingsMenu");
+        Assert.Equal("50", Text("settingsCameraRangeValue"));
     }
 
     [Fact]

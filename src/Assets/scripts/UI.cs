@@ -126,6 +126,7 @@ public class UI : MonoBehaviour {
         playerParticipant = main.playerCar.GetComponent<participant>();
         playerManualDrive = main.playerCar.gameObject.GetComponent<manualDrive>();
         saveAndLoad = main.GetComponent<saveAndLoad>();
+        saveAndLoad.loadSettings();
         musicPlayer = main.musicPlayer;
 
         foreach (Text t in fullVersionLabels) {

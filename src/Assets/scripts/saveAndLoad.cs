@@ -6,7 +6,7 @@ public class saveAndLoad : MonoBehaviour {
 	participant[] allExistingParticipants;
 	player player;
 
-	void Start () {
+	void Awake () {
 		main = GetComponent<main>();
 		allExistingParticipants = main.participantsObject.GetComponentsInChildren<participant>();
 		dispatcher = GetComponent<dispatcher>();
@@ -59,6 +59,7 @@ public class saveAndLoad : MonoBehaviour {
 				main.playerCar.GetComponent<manualDrive>().phoneAccelInput = false;
 			}
 			main.playerInnerCamera.farClipPlane = PlayerPrefs.GetFloat("cameraRange");
+			main.playerOuterCamera.farClipPlane = PlayerPrefs.GetFloat("cameraRange");
 			main.playerCar.GetComponent<carScript>().compensationalSteering = PlayerPrefs.GetFloat("compSteering");
 			main.playerCar.GetComponent<carScript>().steeringInc = PlayerPrefs.GetFloat("steeringInc");
 			main.playerCar.GetComponent<carScript>().steeringDec = PlayerPrefs.GetFloat("steeringDec");
