@@ -401,7 +401,7 @@ public class AIDrive : MonoBehaviour {
 		foreach (participant p in participants){
 			Vector3 pos = p.gameObject.GetComponent<carScript>().carTransform.position;
 			if (OUT) Debug.Log(p.gameObject.name+": "+ Vector3.Distance(carTransform.position,pos));
-			if ((Vector3.Distance(carTransform.position,pos) < minDistance && p.gameObject!=gameObject) || minDistance == -1f){
+			if (p.gameObject!=gameObject && (Vector3.Distance(carTransform.position,pos) < minDistance || minDistance == -1f)){
 				minDistance = Vector3.Distance(carTransform.position,pos);
 			}
 		}

@@ -42,7 +42,7 @@ public abstract class Game : IDisposable
     // Anything in the scene, shown or not.
     protected static GameObject Any(string name)
     {
-        foreach (string root in new[] { "UI", "Environment", "Player", "Minimap", "GAME" })
+        foreach (string root in new[] { "UI", "Environment", "Light", "Player", "Minimap", "GAME" })
             foreach (Transform t in GameObject.Find(root).GetComponentsInChildren<Transform>(true))
                 if (t.name == name) return t.gameObject;
         return null;

@@ -355,10 +355,11 @@ public class Jobs : Game
     public void AI_stops_at_the_red_stopper_goes_on_green_and_runs_the_red_when_crazy()
     {
         Play();
+        Host.Drive(11, -1);
         GameObject zil3 = GameObject.Find("ZIL-3");
-        Host.Wait(1);
+        Assert.True(WaitFor(() => Wheel(zil3, "wheelRL").brakeTorque > 0, 13));
         Assert.Equal(0, Wheel(zil3, "wheelRL").motorTorque);
-        Assert.True(Wheel(zil3, "wheelRL").brakeTorque > 0);
+        Assert.True(Any("Stopper").activeInHierarchy);
 
         Assert.True(WaitFor(() => Wheel(zil3, "wheelRL").motorTorque > 0, 7));
         Assert.Equal(0, Wheel(zil3, "wheelRL").brakeTorque);
@@ -377,13 +378,16 @@ public class Jobs : Game
     public void AI_drives_its_route_virtually_when_far_hides_far_tiles_and_turns_at_random_with_blinkers()
     {
         Play();
-        Host.Wait(1);
+        Host.Drive(11, -1);
         GameObject zil1 = GameObject.Find("ZIL-1");
-        Assert.True(zil1.GetComponent<AIDrive>().virtualMovement);
+        AIDrive ai1 = zil1.GetComponent<AIDrive>();
+        Assert.True(ai1.virtualMovement);
         Assert.False(Shown("Tile-far"));
         Assert.True(Shown("Tile-near"));
-        Assert.True(WaitFor(() => zil1.GetComponent<AIDrive>().path.name == "B-entry", 30));
-        Assert.True(At(zil1).x > 26.8f);
+        Vector3 left = At(zil1);
+        Assert.True(WaitFor(() => { if (!ai1.virtualMovement) return true; left = At(zil1); return false; }, 60));
+        Assert.Equal("B-A", ai1.path.name);
+        Assert.True(Vector3.Distance(left, At(zil1)) < 0.05f);
 
         Host.Drive(-7, -1);
         GameObject turning = null;
