@@ -1,7 +1,8 @@
 // Stand-in for Unity's API, written for this game's calls: the frame loop that the Unity player runs.
 // Engine is not Unity's: the host (examples/Play, the tests) calls Step or Run, registers its scene builders and
 // reads Application.quitRequested. One step: Awake, Start, FixedUpdate and triggers (when time runs), Update,
-// due Invokes, coroutines, destroys, a pending scene load. A script's exception is printed and the loop goes on.
+// due Invokes, coroutines, destroys, a pending scene load and then the new scene's first frame. A script's
+// exception is printed and the loop goes on.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -98,6 +99,7 @@ namespace UnityEngine
                 int index = sceneToLoad;
                 sceneToLoad = -1;
                 LoadScene(index);
+                Step();
             }
         }
 

@@ -82,7 +82,7 @@ namespace UnityEngine
     public static class PlayerPrefs
     {
         static Dictionary<string, string> values;
-        static string file = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Program", "PlayerPrefs.json");
+        static string file = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData, Environment.SpecialFolderOption.Create), "Program", "PlayerPrefs.json");
 
         // Not Unity's: where the prefs are kept. The tests point it at a temporary file.
         public static string path { get { return file; } set { file = value; values = null; } }
