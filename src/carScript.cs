@@ -167,21 +167,21 @@ public class carScript : MonoBehaviour {
     }
 
     public Collider[] getBodyColliders() {
-        if (bodyColliders.Length == 0)
+        if (bodyColliders == null)
             Start();
 
         return bodyColliders;
     }
 
     public Collider[] getWheelColliders() {
-        if (allWheels.Length == 0)
+        if (allWheels == null)
             Start();
 
         return allWheels;
     }
 
     public Rigidbody[] getRigidBodies() {
-        if (rigidbodies.Length == 0)
+        if (rigidbodies == null)
             Start();
 
         return rigidbodies;

@@ -26,7 +26,7 @@ public class deleteworldparts : MonoBehaviour
             {
                 try
                 {
-                    g.GetComponent<MeshRenderer>().enabled = false;
+                    if (g.GetComponent<MeshRenderer>()) g.GetComponent<MeshRenderer>().enabled = false;
                     MeshRenderer[] r = g.GetComponentsInChildren<MeshRenderer>();
                     foreach(MeshRenderer rr in r)
                     {
@@ -39,7 +39,7 @@ public class deleteworldparts : MonoBehaviour
             {
                 try
                 {
-                    g.GetComponent<MeshRenderer>().enabled = true;
+                    if (g.GetComponent<MeshRenderer>()) g.GetComponent<MeshRenderer>().enabled = true;
                     MeshRenderer[] r = g.GetComponentsInChildren<MeshRenderer>();
                     foreach (MeshRenderer rr in r)
                     {

@@ -157,7 +157,7 @@ public class dispatcher : MonoBehaviour
 
     public void startRivalry()
     {
-        if (cargo == null) return;
+        if (cargo == null || rivalry) return;
         rivalry = true;
 
         if (chooseRivalsByDistance() == 0)

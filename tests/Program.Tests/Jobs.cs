@@ -102,7 +102,7 @@ public class Jobs : Game
     }
 
     [Fact]
-    public void A_race_takes_the_near_rivals_on_the_route_routes_them_and_shows_the_standings()
+    public void A_race_takes_the_near_rivals_on_the_route_routes_them_shows_the_standings_and_starts_once()
     {
         AtPorchWithCargo();
         Host.Tap(KeyCode.KeypadPlus);
@@ -119,6 +119,10 @@ public class Jobs : Game
         Assert.Equal("из", Text("rivalIZ"));
         Assert.True(Shown("rivalIZ"));
         Assert.Equal("3", Text("rivalQuantity"));
+
+        Host.Hit("ZIL-3", 2);
+        Host.Tap(KeyCode.KeypadPlus);
+        Assert.Equal(80, Part.cargoWholeness);
     }
 
     [Fact]
@@ -439,12 +443,19 @@ public class Jobs : Game
 
         Input.mousePosition = Vector3.zero;
         Host.Click("InnerCamera", "Begin");
-        Input.mousePosition = new Vector3(-100, 50, 0);
+        Input.mousePosition = new Vector3(-300, 50, 0);
         Host.Wait(0.1f);
-        Assert.True(Any("InnerYaw").transform.localRotation.y > 0.05f);
+        Assert.Equal(10, Any("InnerYaw").transform.localRotation.eulerAngles.y, 1);
         Host.Click("InnerCamera", "End");
         Host.Wait(3);
         Assert.True(Any("InnerYaw").transform.localRotation.y < 0.01f);
+        Host.Tap(KeyCode.V);
+        Input.mousePosition = Vector3.zero;
+        Host.Click("OuterCamera", "Begin");
+        Input.mousePosition = new Vector3(1000, 0, 0);
+        Host.Wait(0.1f);
+        Assert.Equal(57.3f, Any("OuterYaw").transform.localRotation.eulerAngles.y, 1);
+        Host.Click("OuterCamera", "End");
         Assert.True(Any("Sky").transform.rotation.eulerAngles.z > 1);
 
         Host.Click("UI", "showSettingsMenu");

@@ -17,7 +17,7 @@ public class innerCameraRotation : MonoBehaviour {
     public float ySpeed = 0.001f;
 
     public float xMin = -10f;
-    public float xMax = -10f;
+    public float xMax = 10f;
     public float yMin = -6f;
     public float yMax = 7f;
 
@@ -31,12 +31,10 @@ public class innerCameraRotation : MonoBehaviour {
         {
             now = (Vector2)Input.mousePosition - start;
 
-            q = secondParent.transform.localRotation;
-            q.y = Mathf.Max(Mathf.Min(now.x * xSpeed, xMax * 0.0174532924f), xMin * 0.0174532924f);
+            q = Quaternion.Euler(0, Mathf.Max(Mathf.Min(now.x * xSpeed, xMax * 0.0174532924f), xMin * 0.0174532924f) * 57.29578f, 0);
             secondParent.transform.localRotation = q;
 
-            q = thirdParent.transform.localRotation;
-            q.x = Mathf.Max(Mathf.Min(now.y * ySpeed, yMax * 0.0174532924f), yMin * 0.0174532924f);
+            q = Quaternion.Euler(Mathf.Max(Mathf.Min(now.y * ySpeed, yMax * 0.0174532924f), yMin * 0.0174532924f) * 57.29578f, 0, 0);
             thirdParent.transform.localRotation = q;
         }
         else

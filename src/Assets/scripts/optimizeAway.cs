@@ -37,7 +37,7 @@ public class optimizeAway : MonoBehaviour
         Vector3 playerPos = main.playerCar.GetComponent<carScript>().carTransform.position;
         foreach (GameObject i in allExistingWorldParts)
         {
-            float hypotenuse = Vector3.Distance(i.GetComponent<SphereCollider>().center, playerPos);
+            float hypotenuse = Vector3.Distance(i.transform.TransformPoint(i.GetComponent<SphereCollider>().center), playerPos);
             float actualDistance = hypotenuse - i.GetComponent<SphereCollider>().radius;
             if (actualDistance > cleanRadius)
             {

@@ -31,12 +31,10 @@ public class outerCameraRotation : MonoBehaviour {
         {
             now = (Vector2)Input.mousePosition - start;
 
-            q = secondParent.transform.localRotation;
-            q.y = now.x * xSpeed;
+            q = Quaternion.Euler(0, now.x * xSpeed * 57.29578f, 0);
             secondParent.transform.localRotation = q;
 
-            q = thirdParent.transform.localRotation;
-            q.x = Mathf.Max(now.y * -ySpeed, yMin * 0.0174532924f);
+            q = Quaternion.Euler(Mathf.Max(now.y * -ySpeed, yMin * 0.0174532924f) * 57.29578f, 0, 0);
             thirdParent.transform.localRotation = q;
         }
         else

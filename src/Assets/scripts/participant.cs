@@ -66,13 +66,17 @@ public class participant : MonoBehaviour
     {
         if (fuel <= 0 || health < 20)
         {
-            manualDrive.cantMove = true;
-            manualDrive.accelerate(false);
+            if (manualDrive)
+            {
+                manualDrive.cantMove = true;
+                manualDrive.accelerate(false);
+            }
             carScript.blink(blinkerSide.both);
         }
         else
         {
-            manualDrive.cantMove = false;
+            if (manualDrive)
+                manualDrive.cantMove = false;
             carScript.blink(blinkerSide.none);
         }
      
