@@ -95,7 +95,7 @@ public class carScript : MonoBehaviour {
 			} else {
 				torqueGoal = input * maxTorque;
 			}
-		} else if (input * maxBackTorque > maxTorque) {
+		} else if (input * maxBackTorque > maxBackTorque) {
 			torqueGoal = maxBackTorque;
 		} else if (input * maxBackTorque < maxBackTorque * -1) {
 			torqueGoal = maxBackTorque * -1;
@@ -188,8 +188,8 @@ public class carScript : MonoBehaviour {
     }
 
     public void blink(bool input) {
-        leftBlinking = false;
-        rightBlinking = false;
+        leftBlinking = input;
+        rightBlinking = input;
     }
 
     public void blink(blinkerSide input) {
@@ -256,7 +256,7 @@ public class carScript : MonoBehaviour {
 		}
 
         Vector3 CoM = bodyBase.GetComponent<Rigidbody>().centerOfMass;
-        CoM = CoM - bodyBase.transform.up * lowerCenterOfMass;
+        CoM = CoM - Vector3.up * lowerCenterOfMass;
         bodyBase.GetComponent<Rigidbody>().centerOfMass = CoM;
 
         if (hideInBeginning) {

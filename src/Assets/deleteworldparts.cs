@@ -20,7 +20,7 @@ public class deleteworldparts : MonoBehaviour
 
     private void OnCollisionEnter(Collision collision)
     {
-        if (collision.gameObject.GetComponentInParent<carScript>().gameObject == playerCar)
+        if (collision.gameObject.GetComponentInParent<carScript>() == playerCar.GetComponent<carScript>())
         {
             foreach(GameObject g in hideOnEnter)
             {

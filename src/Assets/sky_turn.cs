@@ -12,6 +12,6 @@ public class sky_turn : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
-        transform.Rotate(new Vector3(0, 0, speed));
+        transform.Rotate(new Vector3(0, 0, speed * Time.deltaTime));
     }
 }

@@ -157,6 +157,10 @@ public class spawnTraffic : MonoBehaviour
     }
     void cleanAllAndSpawnAgain_build()
     {
+        rememberedRadiusForStartSpawn = spawnMaxRadius;
+        startSpawningRadiusD = (spawnMaxRadius - spawnRadiusWideness)/attempts;
+        spawnMaxRadius = spawnRadiusWideness;
+        spawnAroundAtStart = true;
         attemptsCounter = attempts;
     }
     void cleanFarCars()

@@ -407,7 +407,7 @@ public class AIDrive : MonoBehaviour {
 		}
 		if (OUT) Debug.Log("Distance to Another Participant: "+minDistance);
 
-		if (minDistance < dropVirtMinDistance){
+		if (minDistance != -1f && minDistance < dropVirtMinDistance){
 			Vector3 pos = carTransform.position;
 			pos += dropVirtMinDistance*carTransform.forward;
 			carTransform.position = pos;

@@ -162,7 +162,7 @@ public class UI : MonoBehaviour {
         fps = Mathf.Round(1.0f / Time.unscaledDeltaTime);
         fps_num++;
         fps_sum += (int) fps;
-        fps_av = Mathf.Round(fps_sum / fps_num);
+        fps_av = Mathf.Round((float)fps_sum / fps_num);
 		if (Input.GetKeyDown(KeyCode.Tab)) {
 			switchMiniMap();
 		}
@@ -265,6 +265,7 @@ public class UI : MonoBehaviour {
     public void showTopMes (string input) {
         topMessageBack.SetActive(true);
         topMessageText.text = input;
+        CancelInvoke ("hideTopMes");
         Invoke ("hideTopMes", 3f);
     }
 

@@ -30,6 +30,7 @@ public class minimapPath : MonoBehaviour
                 positions.Add(childrenTransform[i]);
         LineRenderer renderer = GetComponent<LineRenderer>();
         renderer.positionCount = positions.Count;
+        if (positions.Count == 0) return;
         renderer.SetPosition(0, positions[0].position);
         for (int i = 1; i < positions.Count; ++i)
         {

@@ -83,6 +83,7 @@ public class path : MonoBehaviour
             {
                 nodes.Reverse();
             }
+            if (nodes.Count == 0) return;
             // Нарисовать линии между всеми точками
             Vector3 pos = nodes[0].position;
             Gizmos.DrawWireSphere(pos, 0.06f);

@@ -130,10 +130,10 @@ public class repairStation : MonoBehaviour
             possibleRepairPercent = (int)Mathf.Min(Mathf.Floor(player.money / repairPercentPrice), 100 - playerParticipant.health);
 
 
-        if(playerManualDrive.maxFromCarTorque == 1)
+        if(Mathf.Round(playerManualDrive.maxFromCarTorque * 100) == 100)
             possibleUpgradePercent = -1;
         else
-            possibleUpgradePercent = (int)Mathf.Min(Mathf.Floor(player.money / upgradePercentPrice), (float)(100 - playerManualDrive.maxFromCarTorque * 100));
+            possibleUpgradePercent = (int)Mathf.Min(Mathf.Floor(player.money / upgradePercentPrice), Mathf.Round(100 - playerManualDrive.maxFromCarTorque * 100));
 
 
         repairCost = possibleRepairPercent * repairPercentPrice;
