@@ -185,16 +185,16 @@ public class AIDrive : MonoBehaviour {
 		sensorEndPos += sensorLength * transform.forward;
 		if (rightSensor)Gizmos.DrawLine(sensorStartPos, sensorEndPos);
 		sensorEndPos = sensorStartPos;
-		sensorEndPos +=  Mathf.Cos(0.017453292f*sideSensorsAngle)* sideSensorsLength * transform.forward;
-		sensorEndPos +=  Mathf.Sin(0.017453292f*sideSensorsAngle)* sideSensorsLength * transform.right;
+		sensorEndPos +=  Mathf.Cos(Mathf.Deg2Rad*sideSensorsAngle)* sideSensorsLength * transform.forward;
+		sensorEndPos +=  Mathf.Sin(Mathf.Deg2Rad*sideSensorsAngle)* sideSensorsLength * transform.right;
 		if (rightSideSensor)Gizmos.DrawLine(sensorStartPos, sensorEndPos);
 		sensorStartPos -= sensorsOffset*2*transform.right;
 		sensorEndPos = sensorStartPos;
 		sensorEndPos += sensorLength * transform.forward;
 		if (leftSensor) Gizmos.DrawLine(sensorStartPos, sensorEndPos);
 		sensorEndPos =sensorStartPos;
-		sensorEndPos += Mathf.Cos(0.017453292f*sideSensorsAngle)* sideSensorsLength * transform.forward;
-		sensorEndPos -=  Mathf.Sin(0.017453292f*sideSensorsAngle)* sideSensorsLength * transform.right;
+		sensorEndPos += Mathf.Cos(Mathf.Deg2Rad*sideSensorsAngle)* sideSensorsLength * transform.forward;
+		sensorEndPos -=  Mathf.Sin(Mathf.Deg2Rad*sideSensorsAngle)* sideSensorsLength * transform.right;
 		if (leftSideSensor) Gizmos.DrawLine(sensorStartPos, sensorEndPos);
 
 		//overtaking gizmos*************************************************************

@@ -31,10 +31,10 @@ public class innerCameraRotation : MonoBehaviour {
         {
             now = (Vector2)Input.mousePosition - start;
 
-            q = Quaternion.Euler(0, Mathf.Max(Mathf.Min(now.x * xSpeed, xMax * 0.0174532924f), xMin * 0.0174532924f) * 57.29578f, 0);
+            q = Quaternion.Euler(0, Mathf.Max(Mathf.Min(now.x * xSpeed, xMax * Mathf.Deg2Rad), xMin * Mathf.Deg2Rad) * Mathf.Rad2Deg, 0);
             secondParent.transform.localRotation = q;
 
-            q = Quaternion.Euler(Mathf.Max(Mathf.Min(now.y * ySpeed, yMax * 0.0174532924f), yMin * 0.0174532924f) * 57.29578f, 0, 0);
+            q = Quaternion.Euler(Mathf.Max(Mathf.Min(now.y * ySpeed, yMax * Mathf.Deg2Rad), yMin * Mathf.Deg2Rad) * Mathf.Rad2Deg, 0, 0);
             thirdParent.transform.localRotation = q;
         }
         else

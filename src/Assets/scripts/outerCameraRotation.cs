@@ -31,10 +31,10 @@ public class outerCameraRotation : MonoBehaviour {
         {
             now = (Vector2)Input.mousePosition - start;
 
-            q = Quaternion.Euler(0, now.x * xSpeed * 57.29578f, 0);
+            q = Quaternion.Euler(0, now.x * xSpeed * Mathf.Rad2Deg, 0);
             secondParent.transform.localRotation = q;
 
-            q = Quaternion.Euler(Mathf.Max(now.y * -ySpeed, yMin * 0.0174532924f) * 57.29578f, 0, 0);
+            q = Quaternion.Euler(Mathf.Max(now.y * -ySpeed, yMin * Mathf.Deg2Rad) * Mathf.Rad2Deg, 0, 0);
             thirdParent.transform.localRotation = q;
         }
         else
