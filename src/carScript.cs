@@ -107,16 +107,16 @@ public class carScript : MonoBehaviour {
 
 	public void addWeight (int weight) {
 
-		Rigidbody bodyBodyRigidbody = bodyBase.GetComponent<Rigidbody>();
-		bodyBodyRigidbody.mass = initialCarMass + weight;
-		Debug.Log("mass changed to " + initialCarMass + "+" + weight + "=" + bodyBodyRigidbody.mass);
+		Rigidbody bodyBaseRigidbody = bodyBase.GetComponent<Rigidbody>();
+		bodyBaseRigidbody.mass = initialCarMass + weight;
+		Debug.Log("mass changed to " + initialCarMass + "+" + weight + "=" + bodyBaseRigidbody.mass);
 
 	}
 
 	public void resetWeight () {
 
-		Rigidbody bodyBodyRigidbody = bodyBase.GetComponent<Rigidbody>();
-		bodyBodyRigidbody.mass = initialCarMass;
+		Rigidbody bodyBaseRigidbody = bodyBase.GetComponent<Rigidbody>();
+		bodyBaseRigidbody.mass = initialCarMass;
 
 	}
 
@@ -343,9 +343,9 @@ public class carScript : MonoBehaviour {
         }
         
         //applying the torquing and braking
-        foreach (WheelCollider oneTorqueWChaged in torqueWheels) {
-            oneTorqueWChaged.motorTorque = torquing;
-            oneTorqueWChaged.brakeTorque = braking;
+        foreach (WheelCollider oneTorqueWheel in torqueWheels) {
+            oneTorqueWheel.motorTorque = torquing;
+            oneTorqueWheel.brakeTorque = braking;
         }
 
        //applying the steering
@@ -382,16 +382,16 @@ public class carScript : MonoBehaviour {
 
         //applying the steering of body colliders to rules' visuals
         if (visualRule) {
-			Vector3 sshit;
+			Vector3 visualRuleAxisVector;
 			switch (visualRuleAxis) {
-				case chooseAxis.revX: sshit = new Vector3(-1, 0, 0); break;
-				case chooseAxis.revY: sshit = new Vector3(0, -1, 0); break;
-				case chooseAxis.revZ: sshit = new Vector3(0, 0, -1); break;
-				case chooseAxis.X: sshit = new Vector3(1, 0, 0); break;
-				case chooseAxis.Y: sshit = new Vector3(0, 1, 0); break;
-				default: sshit = new Vector3(0, 0, 1); break;
+				case chooseAxis.revX: visualRuleAxisVector = new Vector3(-1, 0, 0); break;
+				case chooseAxis.revY: visualRuleAxisVector = new Vector3(0, -1, 0); break;
+				case chooseAxis.revZ: visualRuleAxisVector = new Vector3(0, 0, -1); break;
+				case chooseAxis.X: visualRuleAxisVector = new Vector3(1, 0, 0); break;
+				case chooseAxis.Y: visualRuleAxisVector = new Vector3(0, 1, 0); break;
+				default: visualRuleAxisVector = new Vector3(0, 0, 1); break;
 			}
-            visualRule.transform.localRotation = Quaternion.AngleAxis(steering * visualRuleMultiplier, sshit);
+            visualRule.transform.localRotation = Quaternion.AngleAxis(steering * visualRuleMultiplier, visualRuleAxisVector);
         }
 
         //switching on or off the braking lights

@@ -181,24 +181,24 @@ public class dispatcher : MonoBehaviour
     }
     int chooseRivalsByDistance()
     {//returns number of participants 
-        List<participant> allAwailable = new List<participant>();
+        List<participant> allAvailable = new List<participant>();
         for (int i = 0; i < allExistingParticipants.Length; i++)
         {
-            allAwailable.Add(allExistingParticipants[i]);
+            allAvailable.Add(allExistingParticipants[i]);
         }
         Debug.Log("Existing participants:");
-        foreach (participant p in allAwailable)
+        foreach (participant p in allAvailable)
         {
             Debug.Log(p);
         }
 
-        if (allAwailable.Count == 0)
+        if (allAvailable.Count == 0)
         {
             Debug.Log("No participants found!");
             return 0;
         }
 
-        allAwailable.Sort(
+        allAvailable.Sort(
         delegate (participant x, participant y)
         {
             return Vector3.Distance(x.gameObject.GetComponent<carScript>().carTransform.position, playerCar.GetComponent<carScript>().carTransform.position).CompareTo(
@@ -207,7 +207,7 @@ public class dispatcher : MonoBehaviour
         );
 
         Debug.Log("Sorted participants:");
-        foreach (participant p in allAwailable)
+        foreach (participant p in allAvailable)
         {
             Debug.Log(p + Vector3.Distance(p.gameObject.GetComponent<carScript>().carTransform.position, playerCar.GetComponent<carScript>().carTransform.position).ToString());
         }
@@ -221,19 +221,19 @@ public class dispatcher : MonoBehaviour
         }
 
         Debug.Log("Choosing only on the ways:");
-        foreach (participant p in allAwailable)
+        foreach (participant p in allAvailable)
         {
             Debug.Log(p + " is on " + p.GetComponent<AIDrive>().path);
-            bool @checked = false;
+            bool isOnTheWay = false;
             foreach(path onTheWay in routeToDestination)
             {
                 if (p.GetComponent<AIDrive>().path == onTheWay)
                 {
-                    @checked = true;
+                    isOnTheWay = true;
                     Debug.Log("is on the way");
                 }
             }
-            if (@checked && Vector3.Distance(p.gameObject.GetComponent<carScript>().carTransform.position, playerCar.GetComponent<carScript>().carTransform.position) < participantsSearchRadius)
+            if (isOnTheWay && Vector3.Distance(p.gameObject.GetComponent<carScript>().carTransform.position, playerCar.GetComponent<carScript>().carTransform.position) < participantsSearchRadius)
                 rivals.Add(p);
         }
 
@@ -325,14 +325,14 @@ public class dispatcher : MonoBehaviour
         try
         {
             Vector3 area = main.playerCar.GetComponent<carScript>().carTransform.position;
-            int paricles = 120;
-            for (int i = 0; i < paricles; i++)
+            int sectorsCount = 120;
+            for (int i = 0; i < sectorsCount; i++)
             {
                 Vector3 a = new Vector3(participantsSearchRadius, 0, 0);
                 Vector3 b = new Vector3(participantsSearchRadius, 0, 0);
 
-                a = Quaternion.Euler(0, 360 / paricles * i, 0) * a + area;
-                b = Quaternion.Euler(0, 360 / paricles * (i + 1), 0) * b + area;
+                a = Quaternion.Euler(0, 360 / sectorsCount * i, 0) * a + area;
+                b = Quaternion.Euler(0, 360 / sectorsCount * (i + 1), 0) * b + area;
 
                 Gizmos.color = color;
 
@@ -342,14 +342,14 @@ public class dispatcher : MonoBehaviour
         catch
         {
             Vector3 area = GetComponent<main>().playerCar.GetComponent<carScript>().transform.position;
-            int paricles = 120;
-            for (int i = 0; i < paricles; i++)
+            int sectorsCount = 120;
+            for (int i = 0; i < sectorsCount; i++)
             {
                 Vector3 a = new Vector3(participantsSearchRadius, 0, 0);
                 Vector3 b = new Vector3(participantsSearchRadius, 0, 0);
 
-                a = Quaternion.Euler(0, 360 / paricles * i, 0) * a + area;
-                b = Quaternion.Euler(0, 360 / paricles * (i + 1), 0) * b + area;
+                a = Quaternion.Euler(0, 360 / sectorsCount * i, 0) * a + area;
+                b = Quaternion.Euler(0, 360 / sectorsCount * (i + 1), 0) * b + area;
 
                 Gizmos.color = color;
 

@@ -103,7 +103,7 @@ public class spawnTraffic : MonoBehaviour
         foreach (path p in allExistingPaths)
         {
 
-            int n = findFartherstNodeIndex(p);
+            int n = findFarthestNodeIndex(p);
             if (n != -1)
             {
                 buffer.Add(p);
@@ -117,24 +117,24 @@ public class spawnTraffic : MonoBehaviour
             int nodeIndex;
 
             if (onlyBeyondDashedLine)
-                nodeIndex = findFartherstNodeIndex(spawnPath);
-            else nodeIndex = findFartherstNodeIndex(spawnPath, false);
+                nodeIndex = findFarthestNodeIndex(spawnPath);
+            else nodeIndex = findFarthestNodeIndex(spawnPath, false);
 
             Vector3 spawningPosition = spawnPath.getNodePosition(nodeIndex);
             Quaternion spawningOrientation = spawnPath.getOrientationInNode(nodeIndex);
 
-            bool @checked = false;
+            bool tooClose = false;
             foreach (GameObject g in trafficCarsExisting)
             {
                 if(Vector3.Distance(g.GetComponent<carScript>().carTransform.position, spawningPosition) < minSpawnDistance)
                 {
-                    @checked = true;
+                    tooClose = true;
                 }
             }
 
             spawningPosition.y += 0.03f; //to reduce fears
             Collider[] col = Physics.OverlapSphere(spawningPosition, 0.03f);
-            if (col.Length == 0 && !@checked)
+            if (col.Length == 0 && !tooClose)
             {
                 Debug.DrawRay(spawningPosition, transform.up);
                 i = UnityEngine.Random.Range(0, trafficCarTypes.Count);
@@ -198,25 +198,25 @@ public class spawnTraffic : MonoBehaviour
         {
             try
             {
-                int paricles = 30;
-                for (int i = 0; i < paricles; i++)
+                int sectorsCount = 30;
+                for (int i = 0; i < sectorsCount; i++)
                 {
                     Vector3 a = new Vector3(spawnMaxRadius, 0, 0);
                     Vector3 b = new Vector3(spawnMaxRadius, 0, 0);
-                    a = Quaternion.Euler(0, 360 / paricles * i, 0) * a + areaCenterTransform.position;
-                    b = Quaternion.Euler(0, 360 / paricles * (i + 1), 0) * b + areaCenterTransform.position;
+                    a = Quaternion.Euler(0, 360 / sectorsCount * i, 0) * a + areaCenterTransform.position;
+                    b = Quaternion.Euler(0, 360 / sectorsCount * (i + 1), 0) * b + areaCenterTransform.position;
                     Gizmos.DrawLine(a, b);
                     a = new Vector3(spawnMaxRadius - spawnRadiusWideness, 0, 0);
                     b = new Vector3(spawnMaxRadius - spawnRadiusWideness, 0, 0);
-                    a = Quaternion.Euler(0, 360 / paricles * i, 0) * a + areaCenterTransform.position;
-                    b = Quaternion.Euler(0, 360 / paricles * (i + 0.5f), 0) * b + areaCenterTransform.position;
+                    a = Quaternion.Euler(0, 360 / sectorsCount * i, 0) * a + areaCenterTransform.position;
+                    b = Quaternion.Euler(0, 360 / sectorsCount * (i + 0.5f), 0) * b + areaCenterTransform.position;
                     Gizmos.DrawLine(a, b);
 
 
 
                     foreach (path p in allExistingPaths)
                     {
-                        int nodeIndex = findFartherstNodeIndex(p);
+                        int nodeIndex = findFarthestNodeIndex(p);
                         if (nodeIndex != -1)
                         {
                             Gizmos.DrawWireSphere(p.getNodePosition(nodeIndex), 0.04f);
@@ -227,25 +227,25 @@ public class spawnTraffic : MonoBehaviour
             catch
             {
                 allExistingPaths = GetComponent<main>().pathsObject.GetComponentsInChildren<path>(false);
-                int paricles = 30;
-                for (int i = 0; i < paricles; i++)
+                int sectorsCount = 30;
+                for (int i = 0; i < sectorsCount; i++)
                 {
                     Vector3 a = new Vector3(spawnMaxRadius, 0, 0);
                     Vector3 b = new Vector3(spawnMaxRadius, 0, 0);
-                    a = Quaternion.Euler(0, 360 / paricles * i, 0) * a + GetComponent<main>().playerCar.GetComponent<carScript>().transform.position;
-                    b = Quaternion.Euler(0, 360 / paricles * (i + 1), 0) * b + GetComponent<main>().playerCar.GetComponent<carScript>().transform.position;
+                    a = Quaternion.Euler(0, 360 / sectorsCount * i, 0) * a + GetComponent<main>().playerCar.GetComponent<carScript>().transform.position;
+                    b = Quaternion.Euler(0, 360 / sectorsCount * (i + 1), 0) * b + GetComponent<main>().playerCar.GetComponent<carScript>().transform.position;
                     Gizmos.DrawLine(a, b);
                     a = new Vector3(spawnMaxRadius - spawnRadiusWideness, 0, 0);
                     b = new Vector3(spawnMaxRadius - spawnRadiusWideness, 0, 0);
-                    a = Quaternion.Euler(0, 360 / paricles * i, 0) * a + GetComponent<main>().playerCar.GetComponent<carScript>().transform.position;
-                    b = Quaternion.Euler(0, 360 / paricles * (i + 0.5f), 0) * b + GetComponent<main>().playerCar.GetComponent<carScript>().transform.position;
+                    a = Quaternion.Euler(0, 360 / sectorsCount * i, 0) * a + GetComponent<main>().playerCar.GetComponent<carScript>().transform.position;
+                    b = Quaternion.Euler(0, 360 / sectorsCount * (i + 0.5f), 0) * b + GetComponent<main>().playerCar.GetComponent<carScript>().transform.position;
                     Gizmos.DrawLine(a, b);
 
 
 
                     foreach (path p in allExistingPaths)
                     {
-                        int nodeIndex = findFartherstNodeIndex(p);
+                        int nodeIndex = findFarthestNodeIndex(p);
                         if (nodeIndex != -1)
                         {
                             Gizmos.DrawWireSphere(p.getNodePosition(nodeIndex), 0.04f);
@@ -257,52 +257,52 @@ public class spawnTraffic : MonoBehaviour
         }
     }
 
-    int findFartherstNodeIndex(path inputPath, bool onlyBeyondDasedLine = true)
+    int findFarthestNodeIndex(path inputPath, bool onlyBeyondDashedLine = true)
     {
         try
         {
             float maxDistance = 0;
-            int freshestNodeIndex = -1;
+            int farthestNodeIndex = -1;
             for (int i = 0; i < inputPath.count(); i++)
             {
                 float distance = Vector3.Distance(areaCenterTransform.position, inputPath.getNodePosition(i));
-                if ((onlyBeyondDasedLine && distance < spawnMaxRadius && distance > spawnMaxRadius - spawnRadiusWideness) ||
-                    (!onlyBeyondDasedLine && distance < spawnMaxRadius))
+                if ((onlyBeyondDashedLine && distance < spawnMaxRadius && distance > spawnMaxRadius - spawnRadiusWideness) ||
+                    (!onlyBeyondDashedLine && distance < spawnMaxRadius))
                 {
                     if (distance > maxDistance)
                     {
                         maxDistance = distance;
-                        freshestNodeIndex = i;
+                        farthestNodeIndex = i;
                     }
                 }
             }
 
-            return freshestNodeIndex;
+            return farthestNodeIndex;
         }
         catch
         {
             Transform[] allNodes = inputPath.GetComponentsInChildren<Transform>();
             float maxDistance = 0;
-            int freshestNodeIndex = -1;
+            int farthestNodeIndex = -1;
 
             for (int i = 0; i < allNodes.Length; i++)
             {
                 if (allNodes[i] != inputPath.transform)
                 {
                     float distance = Vector3.Distance(GetComponent<main>().playerCar.GetComponent<carScript>().transform.position, allNodes[i].position);
-                    if ((distance < spawnMaxRadius && distance > spawnMaxRadius - spawnRadiusWideness && onlyBeyondDasedLine) ||
-                        (distance < spawnMaxRadius && !onlyBeyondDasedLine))
+                    if ((distance < spawnMaxRadius && distance > spawnMaxRadius - spawnRadiusWideness && onlyBeyondDashedLine) ||
+                        (distance < spawnMaxRadius && !onlyBeyondDashedLine))
                     {
                         if (distance > maxDistance)
                         {
                             maxDistance = distance;
-                            freshestNodeIndex = i-1;
+                            farthestNodeIndex = i-1;
                         }
                     }
                 }
             }
 
-            return freshestNodeIndex;
+            return farthestNodeIndex;
         }
     }
     

@@ -4,7 +4,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
 public class UI : MonoBehaviour {
-	UnityEngine.UI.Text tt;
+	UnityEngine.UI.Text info;
 	UnityEngine.UI.Text HPFP;
 	UnityEngine.UI.Text CRGInfo;
 	string tRivalry;
@@ -104,7 +104,7 @@ public class UI : MonoBehaviour {
 
 	void Start () {
         try {
-            tt = GameObject.Find ("info").GetComponent<UnityEngine.UI.Text> ();
+            info = GameObject.Find ("info").GetComponent<UnityEngine.UI.Text> ();
             HPFP = GameObject.Find ("HPFP").GetComponent<UnityEngine.UI.Text> ();
             CRGInfo = GameObject.Find ("CRGInfo").GetComponent<UnityEngine.UI.Text> ();
         } catch {
@@ -170,9 +170,9 @@ public class UI : MonoBehaviour {
 
     void slowUpdate ()
     {
-        if (tt) {
+        if (info) {
             string output = "fps: " + fps + ", av: " + fps_av + "\n" + main.versionShortName;
-            tt.text = output;
+            info.text = output;
             foreach (Text t in fullVersionLabels)
             {
                 if (t)
@@ -300,19 +300,19 @@ public class UI : MonoBehaviour {
 		tRivalry = str;
 	}
 
-	public void positionMessage (string str1, string str2) {
-        if (str1 != string.Empty) {
+	public void positionMessage (string position, string quantity) {
+        if (position != string.Empty) {
             rivalIZ.gameObject.SetActive(true);
             cargoGRUZ.gameObject.SetActive(true);
             cargoWholeness.gameObject.SetActive(true);
-            rivalPosition.text = str1;
-            rivalQuantity.text = str2;
+            rivalPosition.text = position;
+            rivalQuantity.text = quantity;
         } else {
             rivalIZ.gameObject.SetActive(false);
             cargoGRUZ.gameObject.SetActive(false);
             cargoWholeness.gameObject.SetActive(false);
-            rivalPosition.text = str1;
-            rivalQuantity.text = str2;
+            rivalPosition.text = position;
+            rivalQuantity.text = quantity;
         }
 	}
 

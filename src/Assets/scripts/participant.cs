@@ -277,9 +277,9 @@ public class participantSerialized
     {
 
 
-        Transform cs_Transorform = input.gameObject.GetComponent<carScript>().carTransform;
-        cs_position = cs_Transorform.position;
-        cs_rotation = cs_Transorform.rotation;
+        Transform cs_Transform = input.gameObject.GetComponent<carScript>().carTransform;
+        cs_position = cs_Transform.position;
+        cs_rotation = cs_Transform.rotation;
 
         part_health = input.health;
         part_fuel = input.fuel;

@@ -68,20 +68,20 @@ public class repairStation : MonoBehaviour
         participant localPart; //Честное название, чтобы не было конфликта с полем.
         UnityEngine.WheelCollider localWheel;
 
-        bool getUpgrate = false;
+        bool isPlayer = false;
 
         try
         {
             localPart = other.gameObject.GetComponentInParent<participant>();
             if (localPart.gameObject == playerCar)
             {
-                getUpgrate = true;
+                isPlayer = true;
             }
         }
         catch
         {
             localPart = null;
-            getUpgrate = false;
+            isPlayer = false;
         }
 
         try
@@ -93,7 +93,7 @@ public class repairStation : MonoBehaviour
             localWheel = null;
         }
 
-        if (getUpgrate && localWheel == null)
+        if (isPlayer && localWheel == null)
         {
             onLeftStation();
         }

@@ -71,15 +71,15 @@ public class saveAndLoad : MonoBehaviour {
 		playerSerialized playerToSave = player.getSerialized();
 		PlayerPrefs.SetString("player", playerToSave.Serialize());
 		if (dispatcher.cargo != null) {
-			cargoSerialized dispatcherToSave = dispatcher.cargo.getSerialized();
-			PlayerPrefs.SetString("currentCargo", dispatcherToSave.Serialize());
+			cargoSerialized cargoToSave = dispatcher.cargo.getSerialized();
+			PlayerPrefs.SetString("currentCargo", cargoToSave.Serialize());
 		} else {
 			if (PlayerPrefs.HasKey("currentCargo")) {
 				PlayerPrefs.DeleteKey("currentCargo");
 			}
 		}
-		dispatcherSerialized dispalchToSave = dispatcher.getSerialized();
-		PlayerPrefs.SetString("dispatcher", dispalchToSave.Serialize());
+		dispatcherSerialized dispatcherToSave = dispatcher.getSerialized();
+		PlayerPrefs.SetString("dispatcher", dispatcherToSave.Serialize());
 		participantSerialized playerCarToSave = main.playerCar.GetComponent<participant>().getSerialized();
 		PlayerPrefs.SetString(main.playerCar.name, playerCarToSave.Serialize());
 
