@@ -311,9 +311,7 @@ public class spawnTraffic : MonoBehaviour
     
     public void returnPlayerOnRoad()
     {
-        Vector3 playerPos;
-        playerPos = new Vector3();
-        playerPos = playerCar.carTransform.position;
+        Vector3 playerPos = playerCar.carTransform.position;
         float minDistance = -1;
         path foundPath = new path();
         int foundNode = 0;

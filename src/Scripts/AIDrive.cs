@@ -577,8 +577,7 @@ public class AIDrive : MonoBehaviour {
 	}
 
 	public void findPath(){
-		Vector3 carPosition = new Vector3();
-		carPosition = carTransform.position;
+		Vector3 carPosition = carTransform.position;
 		float lowestDistance = -1;
 		int chosenNodeIndex = 0;
 		path chosenPath = path;

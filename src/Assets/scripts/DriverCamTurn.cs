@@ -74,7 +74,7 @@ public class DriverCamTurn : MonoBehaviour
                 cam.y = minCameraX;
 
             //Поворот вокруг оси Z:
-            cam.z = now.y / Screen.height * (float)ySpeed * -cam.x;
+            cam.z = now.y / Screen.height * ySpeed * -cam.x;
 
             transform.localRotation = cam;
         }

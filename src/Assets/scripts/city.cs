@@ -45,7 +45,7 @@ public class city : MonoBehaviour {
 			} while (usedPorches.Contains(rnd));
 			usedPorches.Add(rnd);
 			
-			GameObject spawnedCargo = Instantiate(possibleCargos[rnd].gameObject) as GameObject;
+			GameObject spawnedCargo = Instantiate(possibleCargos[rnd].gameObject);
 			
 			//generating cargo destination
 			do {

@@ -56,7 +56,7 @@ public class innerCameraRotation : MonoBehaviour {
     public void Begin ()
     {
         isPanning = true;
-        start = (Vector2)Input.mousePosition;
+        start = Input.mousePosition;
     }
 
     public void End()

@@ -119,8 +119,7 @@ public class miniMap : MonoBehaviour
         {
             Vector3 ProcessedPosition = position;
             ProcessedPosition.y = truckIcon.transform.position.y - ProcessedPosition.y;
-            Quaternion ProcessedRotation = rotation;
-            GameObject icon = Instantiate(playerIcon, ProcessedPosition, ProcessedRotation);
+            GameObject icon = Instantiate(playerIcon, ProcessedPosition, rotation);
             allDrawnIcons.Add(icon);
             icon.transform.SetParent(dynamicIconsFolder.transform);
         }

@@ -62,7 +62,7 @@ public class outerCameraRotation : MonoBehaviour {
     public void Begin()
     {
         isPanning = true;
-        start = (Vector2)Input.mousePosition;
+        start = Input.mousePosition;
     }
 
     public void End()

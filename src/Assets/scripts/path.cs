@@ -90,8 +90,7 @@ public class path : MonoBehaviour
             for (int i = 1; i < nodes.Count; i++)
             {
                 pos = nodes[i].position;
-                Vector3 prev = Vector3.zero;
-                prev = nodes[i - 1].position;
+                Vector3 prev = nodes[i - 1].position;
 
                 Gizmos.DrawLine(prev, pos);
 

@@ -103,15 +103,13 @@ public class saveAndLoad : MonoBehaviour {
 			loadedCargo = PlayerPrefs.GetString("currentCargo").Deserialize<cargoSerialized>();
 		}
 		if (PlayerPrefs.HasKey("dispatcher")) {
-			dispatcherSerialized loadedDispatcher = null;
-			loadedDispatcher = PlayerPrefs.GetString("dispatcher").Deserialize<dispatcherSerialized>();
+			dispatcherSerialized loadedDispatcher = PlayerPrefs.GetString("dispatcher").Deserialize<dispatcherSerialized>();
 			dispatcher.setFromSerialized(loadedDispatcher, loadedCargo);
 		}
 		main.GetComponent<spawnTraffic>().cleanAllAndSpawnAgain();
 		participant playerCar = main.playerCar.GetComponent<participant>();
 		if (PlayerPrefs.HasKey(main.playerCar.name)) {
-			participantSerialized playerParticipant = null;
-			playerParticipant = PlayerPrefs.GetString(main.playerCar.name).Deserialize<participantSerialized>();
+			participantSerialized playerParticipant = PlayerPrefs.GetString(main.playerCar.name).Deserialize<participantSerialized>();
 	        playerCar.setFromSerialized(playerParticipant);
 		}
 		else {
@@ -120,8 +118,7 @@ public class saveAndLoad : MonoBehaviour {
 		foreach (participant p in allExistingParticipants) {
 			if (PlayerPrefs.HasKey(p.gameObject.name)) {
 				Debug.Log("des-ing " + p.gameObject.name);
-				participantSerialized currentParticipant = null;
-				currentParticipant = PlayerPrefs.GetString(p.gameObject.name).Deserialize<participantSerialized>();
+				participantSerialized currentParticipant = PlayerPrefs.GetString(p.gameObject.name).Deserialize<participantSerialized>();
 				p.setFromSerialized(currentParticipant);
 				if (p.OUT) {
 					Debug.Log(PlayerPrefs.GetString(p.gameObject.name));
