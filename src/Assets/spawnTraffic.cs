@@ -54,9 +54,7 @@ public class spawnTraffic : MonoBehaviour
 
         if (spawnAroundAtStart)
         {
-            rememberedRadiusForStartSpawn = spawnMaxRadius;
-            startSpawningRadiusD = (spawnMaxRadius - spawnRadiusWideness)/attempts;
-            spawnMaxRadius = spawnRadiusWideness;
+            cleanAllAndSpawnAgain_build();
         }
         attemptsCounter = attempts;
     }
