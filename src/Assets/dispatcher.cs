@@ -274,7 +274,7 @@ public class dispatcher : MonoBehaviour
     {
         //respawn dynamic cargos
         cargo[] allAddedCargos = cargosDynamicsFolder.GetComponentsInChildren<cargo>();
-        if (allAddedCargos.Length > 0)
+        if (allAddedCargos.Length > 1)
         {
             foreach (cargo c in allAddedCargos)
             {

@@ -263,6 +263,11 @@ public class Jobs : Game
         Assert.True(Get<participant>("ZIL-1").onRivalry);
         Assert.Same(Dispatcher.cargo, Get<participant>("ZIL-1").cargo);
         Assert.Equal(new[] { "A-B", "B-entry" }, Get<AIDrive>("ZIL-1").paths.Select(p => p.name));
+
+        Host.Start();
+        Host.Click("UI", "loadGame");
+        Host.Drive(30, 0);
+        Assert.True(Money > 3000);
     }
 
     [Fact]
